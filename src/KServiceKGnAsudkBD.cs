@@ -508,7 +508,7 @@ namespace KGnAsudkBD
                 }
                 else
                 {
-                    ((System.ServiceModel.IChannel)((System.ServiceModel.IClientChannel)(com))).Close();
+                    ((System.ServiceModel.Channels.IChannel)((System.ServiceModel.IClientChannel)(com))).Close();
                 }
             }
         }
