@@ -36,6 +36,7 @@ namespace KGnAsudkBD
     
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
+            System.Diagnostics.Stopwatch lWatch = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 System.Object lres = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -54,8 +55,11 @@ namespace KGnAsudkBD
                 if (lres == null) return System.DBNull.Value;
                 return lres;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exc)
             {
+                // Only a connection dropped before the call's time ran out is sent again: after that the server may have applied it.
+                if (lWatch.Elapsed >= ((System.ServiceModel.IContextChannel)(com)).OperationTimeout)
+                    throw new System.Runtime.InteropServices.COMException(exc.GetType().FullName + Message);
                 InicializaServer();
                 System.Object lres = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (lres == null) return System.DBNull.Value;
@@ -251,6 +255,7 @@ namespace KGnAsudkBD
             g_valueA = valueA;
             g_valueB = valueB;
             KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService> sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService>(valueA, valueB);
+            if (com != null) ((System.ServiceModel.IClientChannel)(com)).Abort();
             com = sw.Channel;
         }
     
@@ -273,13 +278,13 @@ namespace KGnAsudkBD
             {
                 p_data_out = (object)0;
                 p_txtError = exc.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException exc)
             {
                 p_data_out = (object)0;
                 p_txtError = exc.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception exc)
             {
@@ -456,6 +461,7 @@ namespace KGnAsudkBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
+            System.Diagnostics.Stopwatch lWatch = System.Diagnostics.Stopwatch.StartNew();
             try
             {
                 object[] lpDataIN = (object[])pDataIN;
@@ -477,8 +483,11 @@ namespace KGnAsudkBD
                 pDataOUT = lpDataOUT;
                 return lres;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException exc)
             {
+                // Only a connection dropped before the call's time ran out is sent again: after that the server may have run it.
+                if (lWatch.Elapsed >= ((System.ServiceModel.IContextChannel)(com)).OperationTimeout)
+                    throw new System.Runtime.InteropServices.COMException(exc.GetType().FullName + "  " + Message);
                 InicializaServer();
                 object[] lpDataIN = (object[])pDataIN;
                 object[] lpDataOUT;

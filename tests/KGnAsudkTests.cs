@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using KGnAsudkBD;
@@ -35,6 +36,17 @@ public class KGnAsudkTests : IDisposable
         return server;
     }
 
+    // Each insert into t then takes seconds on the server, and the calls of server time out after one second.
+    private static void SlowInsertsOutlastTimeout(KGnAsudk server)
+    {
+        object dataOut;
+        string error;
+        server.EjecutarSQL(new object[] { "create table n as with recursive c(x) as (select 1 union all select x + 1 from c where x < 600) select x from c" }, out dataOut, out error);
+        server.EjecutarSQL(new object[] { "create trigger slow after insert on t begin select count(*) from n a, n b, n c; end" }, out dataOut, out error);
+        object com = typeof(KGnAsudk).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(server);
+        ((IContextChannel)com).OperationTimeout = TimeSpan.FromSeconds(1);
+    }
+
     [Fact]
     public void ProgramLogin_AcceptsGoodPassword_RejectsWrongOne()
     {
@@ -64,6 +76,11 @@ public class KGnAsudkTests : IDisposable
 
         Assert.Equal(1, server.EjecutarSQL(new object[] { "selec * from t" }, out dataOut, out error));
         Assert.Contains("syntax error", error);
+
+        SlowInsertsOutlastTimeout(server);
+        Assert.Throws<COMException>(() => server.EjecutarSQL(new object[] { "insert into t values (2, 'y')" }, out dataOut, out error));
+        Connect().EjecutarSQL(new object[] { "select count(*) from t where a = 2" }, out dataOut, out error);
+        Assert.Equal(new object[] { new object[] { 1L } }, (object[])dataOut);
     }
 
     [Fact]
@@ -117,6 +134,10 @@ public class KGnAsudkTests : IDisposable
         server.AS_Execute("t", "update t set b = ? where a = ?", ref values, ref owner);
         server.EjecutarSQL(new object[] { "select * from t order by a" }, out dataOut, out error);
         Assert.Equal(new object[] { new object[] { 1L, "x" }, new object[] { 2L, "w" }, new object[] { 3L, "z" } }, (object[])dataOut);
+
+        SlowInsertsOutlastTimeout(server);
+        delta = new object[] { new object[] { 4, "v" } };
+        Assert.Throws<COMException>(() => server.AS_ApplyUpdates("t", delta, -1, out errorCount, ref owner));
     }
 
     [Fact]
