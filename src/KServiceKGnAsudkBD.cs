@@ -15,8 +15,8 @@ namespace KGnAsudkBD
         private object g_data_in = null;
         private object g_data_out = null;
         private string g_Txterror = null;
-        private string g_valueA = null;
-        private string g_valueB = null;
+        private string g_host = null;
+        private string g_port = null;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         public KGnAsudk()
@@ -25,7 +25,7 @@ namespace KGnAsudkBD
 
         private void InicializaServer()
         {
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             if (1 == this.ProgramLogin(g_data_in, out g_data_out, out g_Txterror))
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
@@ -250,11 +250,11 @@ namespace KGnAsudkBD
         #endregion
 
 
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService> sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService>(valueA, valueB);
+            g_host = host;
+            g_port = port;
+            KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService> sw = new KactusDiscovery.ServiceWrapper<ServiceReference.IKactusWcfService>(host, port);
             if (com != null) ((System.ServiceModel.IClientChannel)(com)).Abort();
             com = sw.Channel;
         }
@@ -529,7 +529,7 @@ namespace KGnAsudkBD
     [Guid("73BF110F-5889-4C99-9E08-7A25324F6AD5")]
     public interface IKGnAsudk
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
