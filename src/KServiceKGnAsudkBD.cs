@@ -276,13 +276,13 @@ namespace KGnAsudkBD
             }
             catch (System.ServiceModel.CommunicationException exc)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = exc.Message;
                 return 1;
             }
             catch (System.TimeoutException exc)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = exc.Message;
                 return 1;
             }
@@ -517,7 +517,7 @@ namespace KGnAsudkBD
                 }
                 else
                 {
-                    ((System.ServiceModel.Channels.IChannel)((System.ServiceModel.IClientChannel)(com))).Close();
+                    ((System.ServiceModel.IClientChannel)(com)).Close();
                 }
             }
         }
