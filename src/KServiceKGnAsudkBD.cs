@@ -76,7 +76,7 @@ namespace KGnAsudkBD
             if (CommandText == null) CommandText = "";
             if (Params is System.DBNull) Params = "";
             object[] lPar = null;
-            if (Params is object[] && !(Params is System.DBNull))
+            if (Params is object[])
                 lPar = (object[])Params;
             else
             {
@@ -412,8 +412,7 @@ namespace KGnAsudkBD
             try
             {
                 object[] lpDataIN = (object[])pDataIN;
-                int lres = com.GenerarRMT(lpDataIN);
-                return lres;
+                return com.GenerarRMT(lpDataIN);
             }
             catch (System.ServiceModel.FaultException exc)
             {
